@@ -1,0 +1,72 @@
+namespace LAEngine;
+
+using Newtonsoft.Json.Linq;
+using PABCSystem;
+using WPFObjects;
+
+// ОБЪЕКТ УРОВНЯ
+public sealed partial class levelGridArr
+{
+    public const int LowerIndex = 0;
+    public const int UpperIndex = 15;
+    
+    // Создание нового объекта
+    public levelGridArr()
+    {
+        NullBasedArray = new LevelGrid[16];
+
+        for (var index = 0; index < 16; ++index)
+            NullBasedArray[index] = new LevelGrid();
+    }
+
+    // Клонирование объекта
+    public levelGridArr Clone()
+    {
+        var cl = new levelGridArr();
+
+        for (var index = 0; index < 16; ++index)
+            cl.NullBasedArray[index] = NullBasedArray[index].Clone();
+
+        return cl;
+    }
+
+    // Получение и вставка значения в массив по индексу
+    [System.Runtime.CompilerServices.IndexerName("index")]
+    internal LevelGrid this[int param]
+    {
+        get => NullBasedArray[param - 0];
+        set => NullBasedArray[param - 0] = value.Clone();
+    }
+    
+    // Проверка на равенство
+    public static bool op_Equality(levelGridArr a, levelGridArr b)
+    {
+        for (var index = 0; index < 16; ++index)
+            if (LevelGrid.op_Inequality(a.NullBasedArray[index].Clone(), b.NullBasedArray[index].Clone()))
+                return false;
+        
+        return true;
+    }
+    
+    // Проверка на неравенство
+    public static bool op_Inequality(levelGridArr a, levelGridArr b)
+    {
+        for (var index = 0; index < 16; ++index)
+            if (LevelGrid.op_Inequality(a.NullBasedArray[index].Clone(), b.NullBasedArray[index].Clone()))
+                return true;
+
+        return false;
+    }
+}
+
+// Глобальные переменные
+public static class GameState
+{
+    public static IPlayerWorld Player;
+    public static levelGridArr Grid = new levelGridArr();
+    public static PictureWPF LevelPic;
+    public static PictureWPF CombatPic;
+    public static PictureWPF BgPic;
+    public static ITransitionPic TransPic;
+    public static IDialogHandler DialogHandler;
+}
