@@ -326,6 +326,7 @@ namespace LAEngine
             }
             GameState.LevelPic = new PictureWPF(0, 0, "data/levels/LALevels/png/" + lname + ".png");
             GameState.LevelPic.ToBack();
+            GameState.BgPic.Visible = false;
             if (BattleHandler.Player == null) BattleHandler.Player = new BattlePlayer();
         }
         public static void UnblockPlayer()

@@ -42,7 +42,7 @@ public sealed partial class levelGridArr
     public static bool op_Equality(levelGridArr a, levelGridArr b)
     {
         for (var index = 0; index < 16; ++index)
-            if (LevelGrid.op_Inequality(a.NullBasedArray[index].Clone(), b.NullBasedArray[index].Clone()))
+            if (a.NullBasedArray[index].Clone() != b.NullBasedArray[index].Clone())
                 return false;
         
         return true;
@@ -52,7 +52,7 @@ public sealed partial class levelGridArr
     public static bool op_Inequality(levelGridArr a, levelGridArr b)
     {
         for (var index = 0; index < 16; ++index)
-            if (LevelGrid.op_Inequality(a.NullBasedArray[index].Clone(), b.NullBasedArray[index].Clone()))
+            if (a.NullBasedArray[index].Clone() != b.NullBasedArray[index].Clone())
                 return true;
 
         return false;
