@@ -339,6 +339,17 @@ namespace LAEngine
         public static void DrawRulesMenu()
         {
             Button b_back = null, b_prev = null, b_next = null;
+            var pages = new[]
+            {
+                "ПРАВИЛА (1/3)\n\nСТРЕЛКИ ИЛИ WASD -- ШАГ НА ОДНУ КЛЕТКУ.\nE -- ОСМОТРЕТЬ ИЛИ ВЗЯТЬ ТО, ЧТО ПОД ВАМИ\nИЛИ ПЕРЕД ВАМИ, И ЛИСТАТЬ ДИАЛОГ.\nПРОБЕЛ -- ПРОДОЛЖИТЬ ПОСЛЕ ЗАГРУЗКИ.",
+                "ПРАВИЛА (2/3)\n\nЗЕЛЬЕ ЛЕЧИТ, НО НЕ ВЫШЕ 20 ЗДОРОВЬЯ.\nБРОНЯ ОТНИМАЕТСЯ ОТ УРОНА ПРОТИВНИКОВ,\nНО ХОТЯ БЫ 1 УРОН ОНИ НАНОСЯТ.\nКАЖДЫЙ ПРЕДМЕТ БЕРЁТСЯ ОДИН РАЗ.",
+                "ПРАВИЛА (3/3)\n\nБОЙ НАЧИНАЕТСЯ НА МЕТКЕ ПРОТИВНИКА.\nВ СВОЙ ХОД ВЫБЕРИТЕ ПРОТИВНИКА ЩЕЛЧКОМ\nИ НАЖМИТЕ АТАКА. ПОБЕГ -- ВЫЙТИ ИЗ БОЯ.\nЗДОРОВЬЕ 0 -- ПОРАЖЕНИЕ."
+            };
+            var page = 0;
+            var r_rules = new PictureWPF(309, 80, "img\\ui\\rect_rules.png");
+            r_rules = ApplyFontSettings(r_rules) as PictureWPF;
+            r_rules.FontSize = 24;
+            r_rules.Text = pages[page];
             // Кнопки
             b_prev = new Button(309, 598, "rect_menu_rules_wide.png", "rect_menu_rules_wide_click.png");
             b_prev.Text = "ПРЕДЫДУЩИЙ";
@@ -349,14 +360,18 @@ namespace LAEngine
             // Обработчики
             b_back.OnClick += () =>
             {
+                r_rules.Destroy();
                 b_back.Destroy();
                 b_prev.Destroy();
                 b_next.Destroy();
                 DrawMainMenu();
             };
+            b_prev.OnClick += () => r_rules.Text = pages[page = Math.Max(page - 1, 0)];
+            b_next.OnClick += () => r_rules.Text = pages[page = Math.Min(page + 1, pages.Length - 1)];
         }
         public static void OnAboutClicked()
         {
+            DrawConfirmMenu("LITTLE ADVENTURE\nМАЛЕНЬКОЕ ПОШАГОВОЕ ПРИКЛЮЧЕНИЕ", () => { }, () => { });
         }
         public static void OnExitClicked()
         {

@@ -150,6 +150,35 @@ public class JobTests
     }
 
     [Fact]
+    public void Rules_TurnPagesAndBackToMenu()
+    {
+        using var game = new Game();
+        game.Click("ПРАВИЛА");
+        game.WaitFor("ПРАВИЛА (1/3)");
+        game.Click("СЛЕДУЮЩИЙ");
+        game.WaitFor("ПРАВИЛА (2/3)");
+        game.Click("ПРЕДЫДУЩИЙ");
+        game.Click("ПРЕДЫДУЩИЙ");
+        game.WaitFor("ПРАВИЛА (1/3)");
+        game.Click("В МЕНЮ");
+        var screen = game.WaitFor("\"НОВАЯ ИГРА\"");
+        Assert.DoesNotContain(screen, line => line.Contains("rect_rules") || line.Contains("СЛЕДУЮЩИЙ"));
+        Assert.Equal(6, screen.Length);
+    }
+
+    [Fact]
+    public void About_ShowsTextAndClosesWithOk()
+    {
+        using var game = new Game();
+        game.Click("О ПРОЕКТЕ");
+        game.WaitFor("LITTLE ADVENTURE");
+        game.Click("ОК");
+        game.WaitFor("LITTLE ADVENTURE", false);
+        game.Click("ПРАВИЛА");
+        game.WaitFor("ПРАВИЛА (1/3)");
+    }
+
+    [Fact]
     public void Exit_PrintsAndEnds()
     {
         using var game = new Game();
