@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace LittleAdventure.Tests;
@@ -35,7 +36,10 @@ sealed class Game : IDisposable
         Process.BeginOutputReadLine();
     }
 
-    public string UserData => Path.Combine(dir, "data", "userdata.json");
+    string UserData => Path.Combine(dir, "data", "userdata.json");
+
+    // Сохранённые данные игрока одной строкой
+    public string Saved() => JObject.Parse(File.ReadAllText(UserData)).ToString(Newtonsoft.Json.Formatting.None);
 
     public void Send(params string[] commands)
     {

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -7,7 +6,7 @@ namespace LittleAdventure.Tests;
 // Задачи игры, как их выполняет игрок: dotnet LittleAdventure.dll и ввод заглушки
 public class JobTests
 {
-    static string UserData(string level, int hp, int armor) => $"{{\"current_level\": \"{level}\", \"hp\": {hp}, \"armor\": {armor}}}";
+    static string UserData(string level, int hp, int armor) => $"{{\"current_level\":\"{level}\",\"hp\":{hp},\"armor\":{armor}}}";
 
     [Fact]
     public void Start_ShowsMenuWithInactiveContinue()
@@ -26,7 +25,7 @@ public class JobTests
         using var game = new Game();
         game.Click("НОВАЯ ИГРА");
         game.WaitFor("НАЖМИТЕ ПРОБЕЛ");
-        Assert.Contains("\"level0\"", File.ReadAllText(game.UserData));
+        Assert.Equal(UserData("level0", 20, 0), game.Saved());
         Assert.DoesNotContain(game.Screen(), line => line.Contains("MainMenuField1"));
         game.Send("key Right");
         Assert.Equal("48 96", game.Player());
@@ -74,7 +73,7 @@ public class JobTests
         game.WaitFor("\"ВЫ НАДЕЛИ БРОНЮ: 2 ЗАЩИТЫ\"");
         game.Send("key E", "key Up", "key Up", "key Right", "key E");
         game.WaitFor("НАЖМИТЕ ПРОБЕЛ");
-        Assert.Equal(UserData("level1", 15, 2), File.ReadAllText(game.UserData).Replace("\n", "").Replace("  ", " ").Replace("{ ", "{").Replace(" }", "}"));
+        Assert.Equal(UserData("level1", 15, 2), game.Saved());
     }
 
     [Fact]
@@ -89,6 +88,8 @@ public class JobTests
         game.Click("АТАКА");
         game.ClickOn(game.Screen().First(line => line.Contains("img/enemy/Skeleton/")));
         Assert.Contains(game.Screen(), line => line.Contains("img/enemy/circle.png"));
+        game.Click("АТАКА");
+        Assert.Contains(game.Screen(), line => line.Contains("img/enemy/Skeleton/hit"));
         Assert.Contains("\"16/20\"", game.Fight("ПОБЕДА"));
         game.WaitFor("rect_transition", false);
         Assert.DoesNotContain(game.Screen(), line => line.Contains("marker"));
@@ -130,7 +131,7 @@ public class JobTests
         game.NewGame();
         game.Send("key Right", "key Down", "key E");
         game.WaitFor("НАЖМИТЕ ПРОБЕЛ");
-        Assert.Equal(UserData("level1", 20, 0), File.ReadAllText(game.UserData).Replace("\n", "").Replace("  ", " ").Replace("{ ", "{").Replace(" }", "}"));
+        Assert.Equal(UserData("level1", 20, 0), game.Saved());
         game.Send("key Space");
         Assert.Contains(game.Screen(), line => line.Contains("level1.png"));
         Assert.Equal("576 384", game.Player());

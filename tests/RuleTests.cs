@@ -25,9 +25,7 @@ public class RuleTests
             Assert.Contains("img/ui/rect_confirm.png \"ТОЧНО?\"", Screen());
             WPFObjects.WPFObjects.Command($"click {x} 456", TextWriter.Null);
             Assert.Equal(expected, ran);
-            Assert.DoesNotContain("ТОЧНО?", Screen());
-            Assert.DoesNotContain("\"ОК\"", Screen());
-            Assert.DoesNotContain("\"ОТМЕНА\"", Screen());
+            Assert.DoesNotMatch("ТОЧНО|\"ОК\"|\"ОТМЕНА\"", Screen());
         }
     }
 
