@@ -99,6 +99,13 @@ sealed class Game : IDisposable
         Send("key Space");
     }
 
+    // Шаг на метку противника уровня level0 и ожидание своего хода
+    public string[] EnterBattle()
+    {
+        Send("key Right", "key Down", "key Down");
+        return WaitFor("ВАШ ХОД");
+    }
+
     // Выбор живого противника и атака, пока не появится text; вернёт все увиденные экраны
     public string Fight(string text)
     {

@@ -81,8 +81,7 @@ public class JobTests
     {
         using var game = new Game(UserData("", 20, 1));
         game.NewGame();
-        game.Send("key Right", "key Down", "key Down");
-        var screen = game.WaitFor("ВАШ ХОД");
+        var screen = game.EnterBattle();
         foreach (var text in new[] { "\"СКЕЛЕТОН  |  ДРЕВО\"", "img/ui/hp_bar.png \"20/20\"", "img/ui/rect_battle_mini.png \"1\"", "img/ui/rect_battle_mini.png \"8\"" })
             Assert.Contains(screen, line => line.EndsWith(text));
         game.Click("АТАКА");
@@ -102,8 +101,7 @@ public class JobTests
     {
         using var game = new Game();
         game.NewGame();
-        game.Send("key Right", "key Down", "key Down");
-        game.WaitFor("ВАШ ХОД");
+        game.EnterBattle();
         game.Click("ПОБЕГ");
         game.WaitFor("ВЫ СБЕЖАЛИ");
         game.WaitFor("rect_transition", false);
@@ -117,8 +115,7 @@ public class JobTests
     {
         using var game = new Game(UserData("", 1, 0));
         game.NewGame();
-        game.Send("key Right", "key Down", "key Down");
-        game.WaitFor("ВАШ ХОД");
+        game.EnterBattle();
         game.Fight("ПОРАЖЕНИЕ");
         game.WaitFor("\"НОВАЯ ИГРА\"");
         Assert.Contains(game.Screen(), line => line.Contains("img/MainMenuField1.png"));
