@@ -34,8 +34,8 @@ public sealed partial class levelGridArr
     [System.Runtime.CompilerServices.IndexerName("index")]
     internal LevelGrid this[int param]
     {
-        get => NullBasedArray[param - 0];
-        set => NullBasedArray[param - 0] = value.Clone();
+        get => NullBasedArray[param];
+        set => NullBasedArray[param] = value.Clone();
     }
     
     // Проверка на равенство

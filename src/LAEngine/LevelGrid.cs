@@ -24,8 +24,8 @@ namespace LAEngine
         [System.Runtime.CompilerServices.IndexerName("val")]
         internal levelGridRecord this[int param]
         {
-            get => NullBasedArray[param - 0];
-            set => NullBasedArray[param - 0] = value;
+            get => NullBasedArray[param];
+            set => NullBasedArray[param] = value;
         }
         public static bool operator ==(LevelGrid a, LevelGrid b)
         {
