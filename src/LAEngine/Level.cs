@@ -39,20 +39,20 @@ public sealed partial class levelGridArr
     }
     
     // Проверка на равенство
-    public static bool op_Equality(levelGridArr a, levelGridArr b)
+    public static bool operator ==(levelGridArr a, levelGridArr b)
     {
         for (var index = 0; index < 16; ++index)
-            if (a.NullBasedArray[index].Clone() != b.NullBasedArray[index].Clone())
+            if (a.NullBasedArray[index] != b.NullBasedArray[index])
                 return false;
         
         return true;
     }
     
     // Проверка на неравенство
-    public static bool op_Inequality(levelGridArr a, levelGridArr b)
+    public static bool operator !=(levelGridArr a, levelGridArr b)
     {
         for (var index = 0; index < 16; ++index)
-            if (a.NullBasedArray[index].Clone() != b.NullBasedArray[index].Clone())
+            if (a.NullBasedArray[index] != b.NullBasedArray[index])
                 return true;
 
         return false;
