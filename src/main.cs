@@ -157,7 +157,7 @@ namespace LAEngine
             {
                 GameState.LevelPic.Destroy();
                 GameState.LevelPic = null;
-                for (var i = 0; i <= 15; i++)
+                for (var i = levelGridArr.LowerIndex; i <= levelGridArr.UpperIndex; i++)
                     for (var j = 0; j <= 26; j++)
                         if (GameState.Grid[i][j].GridObject != null) GameState.Grid[i][j].GridObject.Destroy();
                 GameState.Grid = new levelGridArr();

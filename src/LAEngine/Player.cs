@@ -21,7 +21,7 @@ public class PlayerWorld : IPlayerWorld
         (this.x, this.y, isBlocked) = (x, y, true);
     }
 
-    internal static bool InGrid(int x, int y) => x >= 0 && x <= 26 && y >= 0 && y <= 15;
+    internal static bool InGrid(int x, int y) => x >= 0 && x <= 26 && y >= levelGridArr.LowerIndex && y <= levelGridArr.UpperIndex;
 
     // Поворот в сторону dir и шаг на одну клетку
     public void MoveOn(int x, int y, string dir)
