@@ -119,9 +119,7 @@ namespace LAEngine
         /// <returns>true, если точка таковая.</returns>
         public static bool PtInside(double x, double y, WPFObjects.ObjectWPF obj)
         {
-            bool result = false;
-            if ((x > obj.LeftTop.X) && (x < obj.RightTop.X) && (y > obj.LeftTop.Y) && (y < obj.RightBottom.Y)) result = true;
-            return result;
+            return (x > obj.LeftTop.X) && (x < obj.RightTop.X) && (y > obj.LeftTop.Y) && (y < obj.RightBottom.Y);
         }
         /// <summary>
         /// Функция для изменения изображения.
@@ -141,11 +139,10 @@ namespace LAEngine
         /// <returns>Объект с настроенными параметрами шрифта.</returns>
         public static ObjectWPF ApplyFontSettings(ObjectWPF obj)
         {
-            var settings = Tuple.Create("GranaPadano", WPFObjects.WPFObjects.ARGB(255, 255, 214, 0), 32, Alignment.Center);
-            obj.FontName = settings.Item1;
-            obj.FontColor = settings.Item2;
-            obj.FontSize = settings.Item3;
-            obj.TextAlignment = settings.Item4;
+            obj.FontName = "GranaPadano";
+            obj.FontColor = WPFObjects.WPFObjects.ARGB(255, 255, 214, 0);
+            obj.FontSize = 32;
+            obj.TextAlignment = Alignment.Center;
             return obj;
         }
         /// <summary>

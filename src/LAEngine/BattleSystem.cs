@@ -237,10 +237,10 @@ public class BattleHandler
 
         foreach (var enemy in EnemyList)
             if (enemy.AddAction())
-                actionList.Add((IBattleEntity)enemy);
+                actionList.Add(enemy);
 
         if (Player.AddAction())
-            actionList.Add((IBattleEntity)Player);
+            actionList.Add(Player);
 
         if (actionList.Count > 0)
         {
@@ -285,10 +285,7 @@ public class Enemy : BattleEntity, IEnemy, IBattleEntity
 
     internal WPFObjects.PictureWPF GetCircle()
     {
-        WPFObjects.PictureWPF circle = null;
-        if (CirclePic != null)
-            circle = CirclePic;
-        return circle;
+        return CirclePic;
     }
 
     // Создание тени и круга выбора под спрайтом

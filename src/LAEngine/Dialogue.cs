@@ -62,10 +62,8 @@ public class DialogHandler : IDialogHandler
     // Следующее сообщение диалога ( В случае успеха вернет true )
     public bool NextMessage()
     {
-        if (isDialogue != true)
+        if (!isDialogue)
             return false;
-        
-        var flag = true;
         
         if (messageTimer.Enabled)
         {
@@ -78,13 +76,13 @@ public class DialogHandler : IDialogHandler
             if (this.messageNum == this.messages.Length)
             {
                 this.EndDialogue();
-                return flag;
+                return true;
             }
             
             dialogRect.Text = "";
             this.messageCount = 1;
             messageTimer.Start();
         }
-        return flag;
+        return true;
     }
 }
