@@ -5,5 +5,5 @@ public class NamespaceCountAttribute : Attribute
     public string ns;
     public int count;
 
-    public NamespaceCountAttribute(int a, string b) { count = a; ns = b; }
+    public NamespaceCountAttribute(int count, string ns) { this.count = count; this.ns = ns; }
 }

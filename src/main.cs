@@ -125,11 +125,11 @@ namespace LAEngine
         /// Функция для изменения изображения.
         /// </summary>
         /// <param name="from">Исходный объект.</param>
-        /// <param name="too">Строка, путь к новому изображению.</param>
-        public static void ChangePicture(ref WPFObjects.PictureWPF from, string too)
+        /// <param name="to">Строка, путь к новому изображению.</param>
+        public static void ChangePicture(ref WPFObjects.PictureWPF from, string to)
         {
             var t = from;
-            from = new PictureWPF(t.LeftTop, too);
+            from = new PictureWPF(t.LeftTop, to);
             t.Destroy();
         }
         /// <summary>
